@@ -162,6 +162,7 @@ public class LeerSensoresWithOutPanels : MonoBehaviour {
                 
             }
             dropNodos.AddOptions(dropOptions);
+            DropdownValueChanged();
             
         }
         catch (Exception e)
@@ -411,13 +412,12 @@ public class LeerSensoresWithOutPanels : MonoBehaviour {
         positions = new float[numMuestras, 3];
         maximos[0] = maximos[1] = maximos[2] = -33000;
         minimos[0] = minimos[1] = minimos[2] = 33000;
+        accelDataProm[axisActive * 3] = accelDataProm[axisActive * 3 + 1] = accelDataProm[axisActive * 3 + 2] = 0;
         for (int contador = 0; contador < numMuestras; contador++)
         {
             // Leemos los datos del nodo a través de UDP
             LeerDatos(nodo, sensor);
 
-            // Sums accumulate across runs for the same position and are never reset before a run,
-            // so capturing a position twice without restarting mixes both runs into its average.
             accelDataProm[axisActive*3] += Sensores[0];
             accelDataProm[axisActive*3 + 1] += Sensores[1];
             accelDataProm[axisActive*3 + 2] += Sensores[2];

@@ -95,6 +95,19 @@ public class TrabajosTests
 	}
 
 	[Fact]
+	public void PosicionTomadaDosVecesPromediaLaUltima()
+	{
+		string registro = Correr(lecturas, "ip 127.0.0.1", "conectar", "elegir 1", "muestras 1", "accel", "espacio", "espacio");
+		Assert.Contains("ax= -980\tay= -30\taz= 50", registro);
+	}
+
+	[Fact]
+	public void SinElegirSePideElNodoMostrado()
+	{
+		Assert.Contains("gx= 200\tgy= 300\tgz= 400", Correr(lecturas, "ip 127.0.0.1", "conectar", "muestras 2", "gyro"));
+	}
+
+	[Fact]
 	public void MagnetometroCentraCadaPlanoEnSuPanel()
 	{
 		Correr(lecturas, "ip 127.0.0.1", "conectar", "elegir 1", "muestras 3", "mag");
