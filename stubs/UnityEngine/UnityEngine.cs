@@ -17,7 +17,6 @@ namespace UnityEngine
 
 	public class Component : Object
 	{
-		public GameObject gameObject;
 	}
 
 	public class Transform
@@ -29,18 +28,16 @@ namespace UnityEngine
 	{
 		List<Component> components = new List<Component>();
 		public Transform transform = new Transform();
-		public string name, tag;
+		public string tag;
 
 		public GameObject(string name)
 		{
-			this.name = name;
 			Player.objects.Add(this);
 		}
 
 		public T AddComponent<T>() where T : Component, new()
 		{
 			T component = new T();
-			component.gameObject = this;
 			components.Add(component);
 			return component;
 		}
