@@ -45,7 +45,7 @@ public static class Escena
 		return objeto.AddComponent<T>();
 	}
 
-	static T Buscar<T>(string etiqueta)
+	public static T Buscar<T>(string etiqueta)
 	{
 		return GameObject.FindGameObjectWithTag(etiqueta).GetComponent<T>();
 	}

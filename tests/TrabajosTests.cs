@@ -36,26 +36,21 @@ public class TrabajosTests
 		return registro.ToString();
 	}
 
-	static T Buscar<T>(string etiqueta)
-	{
-		return GameObject.FindGameObjectWithTag(etiqueta).GetComponent<T>();
-	}
-
 	[Fact]
 	public void InicioOcultaElTextoDelAcelerometro()
 	{
 		Escena.Construir();
-		Assert.False(Buscar<Text>("textoAccel").enabled);
+		Assert.False(Escena.Buscar<Text>("textoAccel").enabled);
 	}
 
 	[Fact]
 	public void ConectarDaUnaEntradaPorNodo()
 	{
 		Correr(lecturas, "ip 127.0.0.1", "conectar");
-		Assert.Equal(new[] { "Nodo 1", "Nodo 3" }, Buscar<Dropdown>("dropNodos").options.Select(o => o.text));
+		Assert.Equal(new[] { "Nodo 1", "Nodo 3" }, Escena.Buscar<Dropdown>("dropNodos").options.Select(o => o.text));
 
 		Assert.Contains("Exception: ", Correr(null, "ip 127.0.0.1", "conectar"));
-		Assert.Empty(Buscar<Dropdown>("dropNodos").options);
+		Assert.Empty(Escena.Buscar<Dropdown>("dropNodos").options);
 	}
 
 	[Fact]
@@ -71,7 +66,7 @@ public class TrabajosTests
 	public void MuestrasInvalidasYBotonesAntesDeConectar()
 	{
 		Assert.DoesNotContain("Tiempo de calibración", Correr(lecturas, "muestras 3", "gyro", "mag", "accel"));
-		Assert.False(Buscar<Text>("textoAccel").enabled);
+		Assert.False(Escena.Buscar<Text>("textoAccel").enabled);
 
 		string registro = Correr(lecturas, "ip 127.0.0.1", "conectar", "elegir 1", "muestras 3", "gyro", "muestras abc", "gyro");
 		Assert.Contains("Entrada invalida::: ", registro);
