@@ -73,7 +73,7 @@ public class LeerSensoresWithOutPanels : MonoBehaviour {
     void Update () {
         if (Input.GetKeyDown(KeyCode.Space))
         {
-            if (sensor == 0)
+            if (sensor == 0 && accelData != null)
             {
                 StartCoroutine("accelCalibration");
                 Debug.Log("Comienza toma de datos Accelerometro para posicion: " + axisActive);
@@ -100,6 +100,11 @@ public class LeerSensoresWithOutPanels : MonoBehaviour {
             Debug.Log("Calibrando Acelerómetros");
             calibrarAccelerometros();
         }
+    }
+
+    void OnDestroy()
+    {
+        udpClient.Close();
     }
 
 
@@ -161,6 +166,7 @@ public class LeerSensoresWithOutPanels : MonoBehaviour {
                 dropOptions.Add("Nodo " + receiveBytes[i]);
                 
             }
+            dropNodos.ClearOptions();
             dropNodos.AddOptions(dropOptions);
             DropdownValueChanged();
             
@@ -177,7 +183,7 @@ public class LeerSensoresWithOutPanels : MonoBehaviour {
             // Int16 limits the sample count to 32767; on bad input the previous count is kept.
             numMuestras = Int16.Parse(editTextMuestras.text);
         }
-        catch (FormatException e)
+        catch (Exception e) when (e is FormatException || e is OverflowException)
         {
             Debug.Log("Entrada invalida::: " + e);
         }
@@ -408,19 +414,22 @@ public class LeerSensoresWithOutPanels : MonoBehaviour {
         
 
         float batchTime;
+        // The position and the sums belong to this run: an arrow key or another Space press while it
+        // runs changes neither its position nor its average.
+        int axisActive = this.axisActive;
+        double promedioX = 0, promedioY = 0, promedioZ = 0;
 
         positions = new float[numMuestras, 3];
         maximos[0] = maximos[1] = maximos[2] = -33000;
         minimos[0] = minimos[1] = minimos[2] = 33000;
-        accelDataProm[axisActive * 3] = accelDataProm[axisActive * 3 + 1] = accelDataProm[axisActive * 3 + 2] = 0;
         for (int contador = 0; contador < numMuestras; contador++)
         {
             // Leemos los datos del nodo a través de UDP
             LeerDatos(nodo, sensor);
 
-            accelDataProm[axisActive*3] += Sensores[0];
-            accelDataProm[axisActive*3 + 1] += Sensores[1];
-            accelDataProm[axisActive*3 + 2] += Sensores[2];
+            promedioX += Sensores[0];
+            promedioY += Sensores[1];
+            promedioZ += Sensores[2];
 
 
             // Para cada eje buscamos los máximos y mínimos
@@ -437,7 +446,7 @@ public class LeerSensoresWithOutPanels : MonoBehaviour {
             positions[contador, 2] = Sensores[2];
 
             // accelData is 18 x numMuestras: three rows per position. It is allocated in
-            // BtnCalibrarAccelEvent, so a space press before that button throws here.
+            // BtnCalibrarAccelEvent, and Space does nothing before that button.
             accelData[axisActive * 3, contador] = Sensores[0];
             accelData[axisActive * 3 + 1, contador] = Sensores[1];
             accelData[axisActive * 3 + 2, contador] = Sensores[2];
@@ -447,9 +456,9 @@ public class LeerSensoresWithOutPanels : MonoBehaviour {
             yield return null;
         }
 
-        accelDataProm[axisActive * 3] = accelDataProm[axisActive * 3] / numMuestras;
-		accelDataProm[axisActive * 3 + 1] = accelDataProm[axisActive * 3 + 1] / numMuestras;
-		accelDataProm[axisActive * 3 + 2] = accelDataProm[axisActive * 3 + 2] / numMuestras;
+        accelDataProm[axisActive * 3] = promedioX / numMuestras;
+		accelDataProm[axisActive * 3 + 1] = promedioY / numMuestras;
+		accelDataProm[axisActive * 3 + 2] = promedioZ / numMuestras;
 		Debug.Log("ax= " + accelDataProm[axisActive * 3] + "\tay= " + accelDataProm[axisActive * 3+1] + "\taz= " + accelDataProm[axisActive * 3+2]);
 		batchTime = Time.realtimeSinceStartup - batchStart;
 		Debug.Log("Tiempo de calibración: " + batchTime + "\tFs: " + (numMuestras / batchTime));

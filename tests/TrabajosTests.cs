@@ -94,6 +94,19 @@ public class TrabajosTests
 	{
 		string registro = Correr(lecturas, "ip 127.0.0.1", "conectar", "elegir 1", "muestras 1", "accel", "espacio", "espacio");
 		Assert.Contains("ax= -980\tay= -30\taz= 50", registro);
+
+		// Espacio otra vez mientras corre la toma: cada toma promedia solo sus propias lecturas.
+		using (new Servidor(lecturas))
+		{
+			Correr(null, "ip 127.0.0.1", "conectar", "elegir 1", "muestras 2", "accel");
+			StringWriter segunda = new StringWriter();
+			Console.SetOut(segunda);
+			Player.PressKey(KeyCode.Space);
+			Player.Frame();
+			Escena.Ejecutar("espacio");
+			Assert.Contains("ax= 520\tay= 420\taz= 50", segunda.ToString());
+			Assert.Contains("ax= -480\tay= -480\taz= 50", segunda.ToString());
+		}
 	}
 
 	[Fact]

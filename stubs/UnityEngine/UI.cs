@@ -82,6 +82,11 @@ namespace UnityEngine.UI
 			}
 		}
 
+		public void ClearOptions()
+		{
+			options.Clear();
+		}
+
 		public void AddOptions(List<string> options)
 		{
 			foreach (string option in options)
