@@ -642,7 +642,7 @@ public class LeerSensoresWithOutPanels : MonoBehaviour {
 
     public void BtnCalibrarAccelEvent()
     {
-		if (dropNodos.options.ToArray().Length == 0)
+		if (dropNodos.options.Count == 0)
 			return;
 		// The accelerometer capture does not start here: it only resets to position 0 and sizes
 		// the buffer. Each position is then captured with the space key.
@@ -656,7 +656,7 @@ public class LeerSensoresWithOutPanels : MonoBehaviour {
 
     public void BtnCalibrarGyroEvent()
     {
-		if (dropNodos.options.ToArray().Length == 0)
+		if (dropNodos.options.Count == 0)
 			return;
 		sensor = 1;
         getNumeroMuestras();
@@ -666,7 +666,7 @@ public class LeerSensoresWithOutPanels : MonoBehaviour {
 
     public void BtnCalibrarMagEvent()
     {
-		if (dropNodos.options.ToArray().Length == 0)
+		if (dropNodos.options.Count == 0)
 			return;
 		sensor = 2;
         getNumeroMuestras();
