@@ -617,7 +617,7 @@ public class LeerSensoresWithOutPanels : MonoBehaviour {
             // init is the panel's lower-left corner, moved one unit toward the camera on z so the
             // lines draw in front of the panel.
             init[contador] = new Vector3(Panels[contador].transform.position.x - Panels[contador].transform.localScale.x * 0.5f, Panels[contador].transform.position.y - Panels[contador].transform.localScale.y * 0.5f, Panels[contador].transform.position.z - 1);
-            size[contador] = new Vector3(Panels[contador].transform.localScale.x, Panels[contador].transform.localScale.y, Panels[contador].transform.localScale.z);
+            size[contador] = Panels[contador].transform.localScale;
         }
     }
 
